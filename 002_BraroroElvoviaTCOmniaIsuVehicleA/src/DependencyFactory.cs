@@ -3,6 +3,8 @@ using Braroro.Elvovia.TC.Libs.Abstractions.Config;
 using Braroro.Elvovia.TC.Libs.Abstractions.Mapping;
 using Braroro.Elvovia.TC.Libs.Abstractions.Rest;
 using Braroro.Elvovia.TC.Libs.Abstractions.ServiceHosting;
+using Braroro.Elvovia.TC.Libs.DataAccess;
+using Braroro.Elvovia.TC.Libs.DataLayer.Vehicles;
 using Braroro.Elvovia.TC.Omnia.IsuVehicleAdapter.Config;
 using Braroro.Elvovia.TC.Omnia.IsuVehicleAdapter.IsuApi;
 using Braroro.Elvovia.TC.Omnia.IsuVehicleAdapter.IsuApi.Mapping;
@@ -28,6 +30,8 @@ namespace Braroro.Elvovia.TC.Omnia.IsuVehicleAdapter
             // The mapper config is a singleton because it reads the adapter config once into its
             // mapping rules.
             RegisterType<IIsuAgent, IsuAgent>();
+            this.RegisterConfig<IDatabaseConfig, DatabaseConfig>();
+            RegisterType<IVehicleAgent, VehicleAgent>();
 
             // Register Core Service
             this.RegisterService<CoreService>();

@@ -61,7 +61,7 @@ namespace Braroro.Elvovia.TC.Libs.Rest.OAuth2.Implementation
             var dictBody = new Dictionary<string, string>()
             {
                 { "username", config.Username },
-                { "password", config.Password },
+                { "password", crypter.Decrypt(config.Password) },
                 { "client", "referer"},
                 { "f", "json"},
                 { "referer", config.RedirectUri}
