@@ -209,14 +209,14 @@ namespace Braroro.Elvovia.TC.StandIns
                     case "GetEventCoordinates":
                         var rows = data.Events.Where(e => e.Code == (string)parameters["eventCode"])
                             .Select(e => new object[] { e.Latitude, e.Longitude });
-                        return Result(new[] { "Latitude", "Longitude" }, new[] { typeof(double), typeof(double) }, rows.ToList());
+                        return Rows(new[] { "Latitude", "Longitude" }, new[] { typeof(double), typeof(double) }, rows.ToList());
                     case "SelectVehicles":
                         rows = data.Vehicles.Where(v => v.Type == Convert.ToInt32(parameters["vehicleType"]))
                             .Select(v => new object[] { v.VehicleID, v.Description, v.Latitude, v.Longitude });
-                        return Result(new[] { "VehicleID", "Description", "Latitude", "Longitude" }, new[] { typeof(int), typeof(string), typeof(double), typeof(double) }, rows.ToList());
+                        return Rows(new[] { "VehicleID", "Description", "Latitude", "Longitude" }, new[] { typeof(int), typeof(string), typeof(double), typeof(double) }, rows.ToList());
                     case "UpdateVehicle":
                         Update(parameters);
-                        return Result(null, null, new List<object[]> { null });
+                        return Tokens(w => ProcedureDone(w, 1));
                     default:
                         return Tokens(w => Error(w, 2812, 16, $"Could not find stored procedure '{procedure}'.", 0xFE));
                 }
@@ -245,46 +245,46 @@ namespace Braroro.Elvovia.TC.StandIns
             vehicle.Status = Convert.ToInt32(parameters["status"]);
         }
 
-        /// <summary>
-        /// The reply of a procedure: the columns and rows when names are given, else the count of
-        /// the rows changed.
-        /// </summary>
-        private static byte[] Result(string[] names, Type[] types, List<object[]> rows) => Tokens(w =>
+        /// <summary>The reply of a procedure that returns rows.</summary>
+        private static byte[] Rows(string[] names, Type[] types, List<object[]> rows) => Tokens(w =>
         {
-            if (names != null)
+            w.Write((byte)0x81);
+            w.Write((ushort)names.Length);
+            for (var i = 0; i < names.Length; i++)
             {
-                w.Write((byte)0x81);
-                w.Write((ushort)names.Length);
-                for (var i = 0; i < names.Length; i++)
+                w.Write(0u);
+                w.Write((ushort)0x0001);
+                w.Write(types[i] == typeof(double) ? new byte[] { 0x6D, 0x08 } : types[i] == typeof(int) ? new byte[] { 0x26, 0x04 } : new byte[] { 0xE7, 0x40, 0x1F });
+                if (types[i] == typeof(string))
                 {
-                    w.Write(0u);
-                    w.Write((ushort)0x0001);
-                    w.Write(types[i] == typeof(double) ? new byte[] { 0x6D, 0x08 } : types[i] == typeof(int) ? new byte[] { 0x26, 0x04 } : new byte[] { 0xE7, 0x40, 0x1F });
-                    if (types[i] == typeof(string))
-                    {
-                        w.Write(Collation);
-                    }
-                    WriteBVarchar(w, names[i]);
+                    w.Write(Collation);
                 }
-                foreach (var row in rows)
+                WriteBVarchar(w, names[i]);
+            }
+            foreach (var row in rows)
+            {
+                w.Write((byte)0xD1);
+                foreach (var value in row)
                 {
-                    w.Write((byte)0xD1);
-                    foreach (var value in row)
+                    switch (value)
                     {
-                        switch (value)
-                        {
-                            case double number: w.Write((byte)8); w.Write(number); break;
-                            case int number: w.Write((byte)4); w.Write(number); break;
-                            case string text: w.Write((ushort)(text.Length * 2)); w.Write(Encoding.Unicode.GetBytes(text)); break;
-                            default: w.Write((ushort)0xFFFF); break;
-                        }
+                        case double number: w.Write((byte)8); w.Write(number); break;
+                        case int number: w.Write((byte)4); w.Write(number); break;
+                        case string text: w.Write((ushort)(text.Length * 2)); w.Write(Encoding.Unicode.GetBytes(text)); break;
+                        default: w.Write((ushort)0xFFFF); break;
                     }
                 }
             }
-            Done(w, 0xFF, 0x0011, 0x00C1, rows.Count);
+            ProcedureDone(w, rows.Count);
+        });
+
+        /// <summary>The end of a procedure's reply, with the count of its rows.</summary>
+        private static void ProcedureDone(BinaryWriter w, long rows)
+        {
+            Done(w, 0xFF, 0x0011, 0x00C1, rows);
             w.Write(new byte[] { 0x79, 0, 0, 0, 0 });
             Done(w, 0xFE, 0, 0x00E0, 0);
-        });
+        }
 
         private static byte[] Tokens(Action<BinaryWriter> write)
         {

@@ -43,19 +43,19 @@ namespace Braroro.Elvovia.TC.Libs.Abstractions.Rest
             try
             {
                 var response = SendRequest(CreateRequest(HttpMethod.Get, endPoint));
-                if ((int)response.StatusCode >= 400)
+                if ((int)response.StatusCode < 400)
                 {
-                    throw new HttpRequestException($"Status code {response.StatusCode}: {response.Content}", null, response.StatusCode);
+                    content = response.Content;
+                    exception = null;
+                    return true;
                 }
-                content = response.Content;
-                exception = null;
-                return true;
+                exception = new HttpRequestException($"Status code {response.StatusCode}: {response.Content}", null, response.StatusCode);
             }
             catch (Exception ex)
             {
                 exception = ex;
-                return false;
             }
+            return false;
         }
 
         /// <inheritdoc/>

@@ -9,18 +9,9 @@ namespace Braroro.Elvovia.TC.Libs.Mapping.AutoMapper
     /// </summary>
     public abstract class MapperConfigBase : Profile, IMapperConfig
     {
-        private bool registered;
-
         /// <summary>Registers the mappings of this profile.</summary>
         protected abstract void OnRegisterMappings();
 
-        internal void RegisterMappings()
-        {
-            if (!registered)
-            {
-                registered = true;
-                OnRegisterMappings();
-            }
-        }
+        internal void RegisterMappings() => OnRegisterMappings();
     }
 }
