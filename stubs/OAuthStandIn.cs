@@ -1,7 +1,7 @@
 // Stand-in for the OAuth servers (sign-in services that can't be had here): the token endpoints of
 // the Keycloak-style password grant, of EAMS (authorize, code, refresh) and of GIS generateToken,
-// each checking the client, user and secrets of its settings, and one protected resource that
-// answers only a token handed out here.
+// each checking the client, user and secrets of its settings (and EAMS the redirect_uri of the code),
+// and one protected resource that answers only a token handed out here.
 using System;
 using System.Collections.Concurrent;
 using System.Text;
@@ -50,18 +50,20 @@ namespace Braroro.Elvovia.TC.StandIns
                 return Results.Json(new { access_token = Issue(accessTokens), token_type = "Bearer", expires_in = tokenSeconds, refresh_token = Issue(refreshTokens), refresh_expires_in = refreshSeconds });
             });
 
-            app.MapGet("/eams/authorize", (HttpRequest request, string client_id, string response_type) =>
+            app.MapGet("/eams/authorize", (HttpRequest request, string client_id, string response_type, string redirect_uri) =>
             {
                 var basic = Convert.ToBase64String(Encoding.UTF8.GetBytes($"{user}:{settings["Password"]}"));
                 if (request.Headers.Authorization != $"Basic {basic}" || client_id != settings["ClientId"] || response_type != "code")
                 {
                     return refused;
                 }
-                return Results.Json(new { code = Issue(codes) });
+                var code = Issue(codes);
+                codes[code] = redirect_uri;
+                return Results.Json(new { code });
             });
 
             app.MapPost("/eams/token", (HttpRequest request) =>
-                request.Form["grant_type"] == "authorization_code" && ValidSecret(request.Form) && codes.TryRemove(request.Form["code"].ToString(), out _)
+                request.Form["grant_type"] == "authorization_code" && ValidSecret(request.Form) && codes.TryRemove(request.Form["code"].ToString(), out var redirectUri) && redirectUri == request.Form["redirect_uri"]
                     ? EamsToken(tokenSeconds, refreshSeconds)
                     : refused);
 

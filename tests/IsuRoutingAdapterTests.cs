@@ -1,4 +1,6 @@
 using System;
+using System.Data.SqlClient;
+using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -6,6 +8,8 @@ using Braroro.Elvovia.TC.Libs.Abstractions.SpatialReference;
 using Braroro.Elvovia.TC.Libs.DataLayer.Vehicles;
 using Braroro.Elvovia.TC.Libs.DataModels;
 using Braroro.Elvovia.TC.Omnia.IsuRoutingAdapter;
+using Braroro.Elvovia.TC.StandIns;
+using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -50,6 +54,27 @@ namespace Braroro.Elvovia.TC.Tests
         {
             Assert.Empty(await GetIsusMission("UNKNOWN"));
             Assert.Empty(await GetIsusMission("EV-001", $"--DatabaseConfig:Connections:1:Password={StandInsFixture.WrongSecret}"));
+        }
+
+        [Fact]
+        public async Task GetIsusMission_EventDatabaseRefusedAtFirst_ReturnsRoutesOnceItAccepts()
+        {
+            var settings = new ConfigurationBuilder().AddJsonFile(Path.Combine(StandInsFixture.Root, "stubs", "appsettings.json")).Build().GetSection("SqlServer");
+            var password = settings["Password"];
+            settings["Password"] = "Refused";
+            var misticSql = new SqlServerStandIn(settings, StandInData.Load(Path.Combine(StandInsFixture.Root, "stubs", "data.json")));
+            var port = misticSql.Start(0);
+            await using (var app = await fixture.StartService(DependencyFactory.Instance, Folder, $"--DatabaseConfig:Connections:0:Server=127.0.0.1,{port}", $"--AdapterConfig:MireoRest:BaseUrl={fixture.MireoUrl}route/v1/driving/"))
+            using (var client = new HttpClient())
+            {
+                var url = $"{app.Urls.First()}/api/IsuRouting/GetIsusMission?searchRadius=5000&eventCode=EV-001";
+                Assert.Empty(JArray.Parse(await client.GetStringAsync(url)));
+                settings["Password"] = password;
+                // Skips the pool's wait after a failed login.
+                SqlConnection.ClearAllPools();
+                Assert.Equal(2, JArray.Parse(await client.GetStringAsync(url)).Count);
+            }
+            misticSql.Stop();
         }
 
         [Fact]

@@ -1,6 +1,8 @@
+using System;
 using System.IO;
 using System.Net;
 using System.Net.Http;
+using System.Threading;
 using System.Threading.Tasks;
 using Braroro.Elvovia.TC.Libs.Rest.OAuth2;
 using Braroro.Elvovia.TC.Libs.Rest.OAuth2.Config;
@@ -47,7 +49,9 @@ namespace Braroro.Elvovia.TC.Tests
         {
             var oAuth = GetOAuth(Config(tokenType));
 
-            Assert.True(fixture.OAuth.Issued(await oAuth.GetAccessTokenAsync()));
+            var token = await oAuth.GetAccessTokenAsync();
+            Assert.True(fixture.OAuth.Issued(token));
+            Assert.Equal(token, await oAuth.GetAccessTokenAsync());
 
             var request = await oAuth.GetOAuthRestAsync();
             request.Method = HttpMethod.Get;
@@ -73,6 +77,30 @@ namespace Braroro.Elvovia.TC.Tests
             Assert.Equal(refreshes + 1, fixture.OAuth.Refreshes);
         }
 
+        [Fact]
+        public async Task EamsToken_KeepsReservedCharactersOfTheRedirectUri()
+        {
+            var config = Config(TokenType.EAMS);
+            config.RedirectUri = "http://127.0.0.1/callback?from=tc&step=1";
+
+            Assert.True(fixture.OAuth.Issued(await GetOAuth(config).GetAccessTokenAsync()));
+        }
+
+        [Fact]
+        public void GetAccessToken_ReturnsToACallerWhoseSynchronizationContextIsBlocked()
+        {
+            var oAuth = GetOAuth(Config(TokenType.GIS));
+            string token = null;
+            var caller = new Thread(() =>
+            {
+                SynchronizationContext.SetSynchronizationContext(new BlockedContext());
+                token = oAuth.GetAccessToken();
+            }) { IsBackground = true };
+            caller.Start();
+
+            Assert.True(caller.Join(TimeSpan.FromSeconds(10)) && fixture.OAuth.Issued(token));
+        }
+
         [Theory]
         [InlineData(TokenType.OMNIA_SERVER)]
         [InlineData(TokenType.EAMS)]
@@ -87,6 +115,14 @@ namespace Braroro.Elvovia.TC.Tests
             }
 
             await Assert.ThrowsAsync<OAuthResponseException>(() => GetOAuth(config).GetAccessTokenAsync());
+        }
+
+        /// <summary>The context of a caller that blocks its own thread: work posted to it never runs.</summary>
+        private class BlockedContext : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback d, object state)
+            {
+            }
         }
     }
 }

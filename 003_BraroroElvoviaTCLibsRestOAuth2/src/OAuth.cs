@@ -49,7 +49,7 @@ namespace Braroro.Elvovia.TC.Libs.Rest.OAuth2
         /// <inheritdoc/>
         public string GetAccessToken(bool forceNewToken = false)
         {
-            return GetAccessTokenAsync(forceNewToken).Result;
+            return Task.Run(() => GetAccessTokenAsync(forceNewToken)).Result;
         }
 
         /// <inheritdoc/>

@@ -19,8 +19,8 @@ using System.Threading.Tasks;
 namespace Braroro.Elvovia.TC.Omnia.IsuRoutingAdapter.BusinessLogic
 {
     /// <summary>
-    /// Holds one SQL connection for its whole lifetime, opened on first use and released only by
-    /// Dispose.
+    /// Holds one SQL connection, opened on first use, replaced when it is no longer open and
+    /// released by Dispose.
     /// </summary>
     public class VehicleManager : IVehicleManager, IDisposable
     {
@@ -210,9 +210,11 @@ namespace Braroro.Elvovia.TC.Omnia.IsuRoutingAdapter.BusinessLogic
            GeographyPoint result = null;
            try
             {
-                // The connection is opened lazily once and reused by later calls.
-                if (dbConnection == null)
+                // The connection is opened lazily and reused by later calls; one that is not open
+                // (its opening failed or it broke) is replaced.
+                if (dbConnection?.State != ConnectionState.Open)
                 {
+                    dbConnection?.Dispose();
                     dbConnection = new SqlConnection(GetMisticConnectionString());
                     dbConnection.Open();
                 }

@@ -67,8 +67,12 @@ namespace Braroro.Elvovia.TC.Omnia.IsuVehicleAdapter.IsuApi
                 throw ValidationException.GetNew(@"Error while Deserialize Json for Login. Json: " + response, ex);
             }
 
-            // Data is not checked for null, so a reply without a data object fails when the auth
-            // key is read below.
+            // A refused login replies without a data object, so there is no auth key to read below.
+            if (loginResponse.Data == null)
+            {
+                throw ValidationException.GetNew(@"Error on Rest Api Login. Json: " + response, null);
+            }
+
             Logger.Debug($"Login successfully: {loginResponse.Status}");
 
             // Get Vehicles locations

@@ -24,7 +24,7 @@ namespace Braroro.Elvovia.TC.Libs.Rest.OAuth2.Implementation
         internal async Task<string> GetResponse(IOAuthRest request)
         {
             string result = null;
-            var response = await request.SendRequest(config.RestTimeout, config.BypassHttps);
+            using var response = await request.SendRequest(config.RestTimeout, config.BypassHttps);
             if (response.IsSuccessStatusCode)
             {
                 result = await response.Content.ReadAsStringAsync();

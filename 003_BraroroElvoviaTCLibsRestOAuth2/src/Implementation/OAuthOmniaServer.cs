@@ -70,7 +70,7 @@ namespace Braroro.Elvovia.TC.Libs.Rest.OAuth2.Implementation
 
             if (config.CustomBodies != null && config.CustomBodies.Any())
             {                
-                dictBody = dictBody.Concat(config.CustomBodies.ToDictionary(x => x.Name, x => x.Value)).ToDictionary(x => x.Key, x => x.Value);
+                dictBody = dictBody.Concat(config.CustomBodies.ToDictionary(x => x.Name, x => x.Value)).GroupBy(x => x.Key).ToDictionary(x => x.Key, x => x.Last().Value);
             }
 
             request.AddDataContent("application/x-www-form-urlencoded", dictBody);
@@ -110,7 +110,7 @@ namespace Braroro.Elvovia.TC.Libs.Rest.OAuth2.Implementation
 
         private int GetExpirationFromToken(long value)
         {
-            return Convert.ToInt32(TimeSpan.FromMilliseconds(value - DateTimeOffset.UtcNow.ToUnixTimeMilliseconds()).TotalSeconds);
+            return Convert.ToInt32(value);
         }
     }
 }

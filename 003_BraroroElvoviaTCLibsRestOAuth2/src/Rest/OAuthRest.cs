@@ -2,6 +2,7 @@ using Braroro.Elvovia.TC.Libs.Abstractions.Util;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Security.Cryptography.X509Certificates;
@@ -53,8 +54,8 @@ namespace Braroro.Elvovia.TC.Libs.Rest.OAuth2.Rest
 
         public async Task<HttpResponseMessage> SendRequest(int timeout = 0, bool bypassHttps = false)
         {
-            var request = CreateHttpRequestMessage();
-            var httpClient = GetClient(timeout, bypassHttps);
+            using var request = CreateHttpRequestMessage();
+            using var httpClient = GetClient(timeout, bypassHttps);
 
             var httpResponse = await httpClient.SendAsync(request);
 
@@ -111,9 +112,9 @@ namespace Braroro.Elvovia.TC.Libs.Rest.OAuth2.Rest
                     endPoint.Append("&");
                 }
 
-                endPoint.Append(parameter.Key);
+                endPoint.Append(WebUtility.UrlEncode(parameter.Key));
                 endPoint.Append("=");
-                endPoint.Append(parameter.Value);
+                endPoint.Append(WebUtility.UrlEncode(parameter.Value));
 
                 count++;
             }
@@ -174,9 +175,9 @@ namespace Braroro.Elvovia.TC.Libs.Rest.OAuth2.Rest
                     builder.Append("&");
                 }
 
-                builder.Append(valuePair.Key);
+                builder.Append(WebUtility.UrlEncode(valuePair.Key));
                 builder.Append("=");
-                builder.Append(valuePair.Value);
+                builder.Append(WebUtility.UrlEncode(valuePair.Value));
 
                 count++;
             }

@@ -12,6 +12,9 @@ namespace Braroro.Elvovia.TC.Libs.Abstractions.Rest
     /// </summary>
     public class RestClient : IRestClient, IDisposable
     {
+        /// <summary>Shared by all clients, so a client made per call opens no sockets of its own.</summary>
+        private static readonly HttpMessageHandler Handler = new SocketsHttpHandler();
+
         private readonly HttpClient httpClient;
 
         /// <summary>
@@ -19,7 +22,7 @@ namespace Braroro.Elvovia.TC.Libs.Abstractions.Rest
         /// </summary>
         public RestClient(IRestClientConfiguration config)
         {
-            httpClient = new HttpClient { BaseAddress = new Uri((config ?? throw new ArgumentNullException(nameof(config))).BaseUrl) };
+            httpClient = new HttpClient(Handler, false) { BaseAddress = new Uri((config ?? throw new ArgumentNullException(nameof(config))).BaseUrl) };
         }
 
         /// <inheritdoc/>
