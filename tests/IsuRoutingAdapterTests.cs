@@ -1,6 +1,5 @@
 using System;
 using System.Data.SqlClient;
-using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -9,7 +8,7 @@ using Braroro.Elvovia.TC.Libs.DataLayer.Vehicles;
 using Braroro.Elvovia.TC.Libs.DataModels;
 using Braroro.Elvovia.TC.Omnia.IsuRoutingAdapter;
 using Braroro.Elvovia.TC.StandIns;
-using Microsoft.Extensions.Configuration;
+using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -26,12 +25,22 @@ namespace Braroro.Elvovia.TC.Tests
 
         public IsuRoutingAdapterTests(StandInsFixture fixture) => this.fixture = fixture;
 
-        private async Task<JArray> GetIsusMission(string eventCode, params string[] settings)
+        private Task<WebApplication> StartAdapter(params string[] settings)
+            => fixture.StartService(DependencyFactory.Instance, Folder, settings.Append($"--AdapterConfig:MireoRest:BaseUrl={fixture.MireoUrl}route/v1/driving/").ToArray());
+
+        private static async Task<JArray> GetIsusMission(WebApplication app, string eventCode)
         {
-            await using (var app = await fixture.StartService(DependencyFactory.Instance, Folder, settings.Append($"--AdapterConfig:MireoRest:BaseUrl={fixture.MireoUrl}route/v1/driving/").ToArray()))
             using (var client = new HttpClient())
             {
                 return JArray.Parse(await client.GetStringAsync($"{app.Urls.First()}/api/IsuRouting/GetIsusMission?searchRadius=5000&eventCode={eventCode}"));
+            }
+        }
+
+        private async Task<JArray> GetIsusMission(string eventCode, params string[] settings)
+        {
+            await using (var app = await StartAdapter(settings))
+            {
+                return await GetIsusMission(app, eventCode);
             }
         }
 
@@ -59,20 +68,18 @@ namespace Braroro.Elvovia.TC.Tests
         [Fact]
         public async Task GetIsusMission_EventDatabaseRefusedAtFirst_ReturnsRoutesOnceItAccepts()
         {
-            var settings = new ConfigurationBuilder().AddJsonFile(Path.Combine(StandInsFixture.Root, "stubs", "appsettings.json")).Build().GetSection("SqlServer");
+            var settings = StandInsFixture.ReadSettings().GetSection("SqlServer");
             var password = settings["Password"];
             settings["Password"] = "Refused";
-            var misticSql = new SqlServerStandIn(settings, StandInData.Load(Path.Combine(StandInsFixture.Root, "stubs", "data.json")));
+            var misticSql = new SqlServerStandIn(settings, StandInsFixture.ReadData());
             var port = misticSql.Start(0);
-            await using (var app = await fixture.StartService(DependencyFactory.Instance, Folder, $"--DatabaseConfig:Connections:0:Server=127.0.0.1,{port}", $"--AdapterConfig:MireoRest:BaseUrl={fixture.MireoUrl}route/v1/driving/"))
-            using (var client = new HttpClient())
+            await using (var app = await StartAdapter($"--DatabaseConfig:Connections:0:Server=127.0.0.1,{port}"))
             {
-                var url = $"{app.Urls.First()}/api/IsuRouting/GetIsusMission?searchRadius=5000&eventCode=EV-001";
-                Assert.Empty(JArray.Parse(await client.GetStringAsync(url)));
+                Assert.Empty(await GetIsusMission(app, "EV-001"));
                 settings["Password"] = password;
                 // Skips the pool's wait after a failed login.
                 SqlConnection.ClearAllPools();
-                Assert.Equal(2, JArray.Parse(await client.GetStringAsync(url)).Count);
+                Assert.Equal(2, (await GetIsusMission(app, "EV-001")).Count);
             }
             misticSql.Stop();
         }

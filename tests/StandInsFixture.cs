@@ -32,8 +32,8 @@ namespace Braroro.Elvovia.TC.Tests
 
         public async Task InitializeAsync()
         {
-            var settings = new ConfigurationBuilder().AddJsonFile(Path.Combine(Root, "stubs", "appsettings.json")).Build();
-            var data = StandInData.Load(Path.Combine(Root, "stubs", "data.json"));
+            var settings = ReadSettings();
+            var data = ReadData();
             Sql = new SqlServerStandIn(settings.GetSection("SqlServer"), data);
             SqlPort = Sql.Start(0);
             Isu = new IsuApiStandIn(settings.GetSection("IsuApi"), data);
@@ -65,6 +65,12 @@ namespace Braroro.Elvovia.TC.Tests
             await app.StartAsync();
             return app;
         }
+
+        /// <summary>The stand-ins' settings, read anew from stubs/, so a test may change its copy.</summary>
+        public static IConfigurationRoot ReadSettings() => new ConfigurationBuilder().AddJsonFile(Path.Combine(Root, "stubs", "appsettings.json")).Build();
+
+        /// <summary>The stand-ins' data, read anew from stubs/.</summary>
+        public static StandInData ReadData() => StandInData.Load(Path.Combine(Root, "stubs", "data.json"));
 
         /// <summary>Waits up to ten seconds for the condition.</summary>
         public static async Task Until(Func<bool> condition)
