@@ -246,7 +246,7 @@ namespace Braroro.Elvovia.TC.Omnia.IsuRoutingAdapter.BusinessLogic
         /// </summary>
         private string GetMisticConnectionString()
             => configDb.Connections.Where(connection => connection.DataBase == "Mistic")
-                .Select(misticCOnnection => $"Data Source={misticCOnnection.Server};UID={misticCOnnection.Username};PWD={security.Decrypt(misticCOnnection.Password)};Initial Catalog={misticCOnnection.Name}")
+                .Select(misticConnection => $"Data Source={misticConnection.Server};UID={misticConnection.Username};PWD={security.Decrypt(misticConnection.Password)};Initial Catalog={misticConnection.Name}")
                 .FirstOrDefault();
 
         /// <summary>

@@ -30,7 +30,7 @@ namespace Braroro.Elvovia.TC.Omnia.IsuVehicleAdapter.IsuApi.Mapping
         /// <summary>
         /// Override this method in a derived class to register the current <see cref="T:AutoMapper.Profile" />.
         /// </summary>
-        /// <remarks>>
+        /// <remarks>
         /// This method will be called through the static/non-static <see cref="IMapper"/> method recommended in 
         /// <see cref="T:AutoMapper.IConfiguration" /> to create the mapping configuration per profile (user). </remarks>
         protected override void OnRegisterMappings()
@@ -39,10 +39,10 @@ namespace Braroro.Elvovia.TC.Omnia.IsuVehicleAdapter.IsuApi.Mapping
             // the same on any host locale, while the angle and timestamp use the current culture.
             CreateMap<DataModel.Vehicle, Libs.DataModels.Vehicle>()
                 .ForMember(m => m.ExternalCode, opt => opt.MapFrom(src => src.Id))
-                .ForMember(m => m.PlateNumber, _ => _.MapFrom(src => src.PlateNumber))
+                .ForMember(m => m.PlateNumber, opt => opt.MapFrom(src => src.PlateNumber))
                 .ForMember(m => m.Description, opt => opt.MapFrom(src => src.VehicleDetails))
                 .ForMember(m => m.Heading, opt => opt.MapFrom(src => int.Parse(src.Angle)))
-                .ForMember(m => m.Position, o => o.MapFrom(src =>
+                .ForMember(m => m.Position, opt => opt.MapFrom(src =>
                     new TC.Libs.Abstractions.SpatialReference.GeographyPoint
                     {
                         Longitude = double.Parse(src.Longitude, CultureInfo.InvariantCulture),
@@ -50,9 +50,9 @@ namespace Braroro.Elvovia.TC.Omnia.IsuVehicleAdapter.IsuApi.Mapping
                     }))
                 .ForMember(m => m.LastUpdateTime, opt => opt.MapFrom(src => long.Parse(src.LastUpdateTimestamp).UnixTimeToDateTime()))
                 .ForMember(m => m.StatusTime, opt => opt.MapFrom(src => long.Parse(src.LastUpdateTimestamp).UnixTimeToDateTime()))
-                .ForMember(m => m.SubSystemID, _ => _.MapFrom(src => config.SubSystemID))
-                .ForMember(m => m.Type, _ => _.MapFrom(src => config.VehicleType))
-                .ForMember(m => m.Status, _ => _.MapFrom(src => config.VehicleStatus));
+                .ForMember(m => m.SubSystemID, opt => opt.MapFrom(src => config.SubSystemID))
+                .ForMember(m => m.Type, opt => opt.MapFrom(src => config.VehicleType))
+                .ForMember(m => m.Status, opt => opt.MapFrom(src => config.VehicleStatus));
         }
     }
 }
