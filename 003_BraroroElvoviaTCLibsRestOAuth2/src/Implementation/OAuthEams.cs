@@ -139,7 +139,7 @@ namespace Braroro.Elvovia.TC.Libs.Rest.OAuth2.Implementation
             }
             catch(OAuthResponseException)
             {
-                // in casdse of exception try to Authenticate
+                // in case of exception try to Authenticate
                 var code = await Authenticate();
 
                 return await GetToken(code);
@@ -153,16 +153,14 @@ namespace Braroro.Elvovia.TC.Libs.Rest.OAuth2.Implementation
         }
 
         /// <summary>
-        /// MAnage authorization header content
+        /// Manage authorization header content
         /// </summary>
         private string CreateAuthorization()
         {
             StringBuilder builder = new StringBuilder();
             builder.Append("Basic ");
 
-            var tmpUsername = config.Username;
-
-            var bytesUserName = Encoding.Default.GetBytes($"{tmpUsername}:{crypter.Decrypt(config.Password)}");
+            var bytesUserName = Encoding.Default.GetBytes($"{config.Username}:{crypter.Decrypt(config.Password)}");
             
             builder.Append(Convert.ToBase64String(bytesUserName));
 

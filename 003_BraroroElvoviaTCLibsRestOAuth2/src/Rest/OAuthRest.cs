@@ -57,9 +57,7 @@ namespace Braroro.Elvovia.TC.Libs.Rest.OAuth2.Rest
             using var request = CreateHttpRequestMessage();
             using var httpClient = GetClient(timeout, bypassHttps);
 
-            var httpResponse = await httpClient.SendAsync(request);
-
-            return httpResponse;
+            return await httpClient.SendAsync(request);
         }
 
         public void AddDataContent(string contentType, object content)
